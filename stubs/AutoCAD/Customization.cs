@@ -9,10 +9,25 @@ using System.Xml.Linq;
 
 namespace Autodesk.AutoCAD.Customization
 {
-	public enum ToolbarOrient { Floating }
-	public enum ToolbarVisible { Show }
-	public enum RibbonButtonStyle { SmallWithText }
-	public enum RibbonSeparatorStyle { Invisible }
+	public enum ToolbarOrient
+	{
+		Floating
+	}
+
+	public enum ToolbarVisible
+	{
+		Show
+	}
+
+	public enum RibbonButtonStyle
+	{
+		SmallWithText
+	}
+
+	public enum RibbonSeparatorStyle
+	{
+		Invisible
+	}
 
 	public class CustomizationSection
 	{
