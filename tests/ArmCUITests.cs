@@ -75,6 +75,7 @@ namespace ArmCUI.Tests
 				"menu|Subs|-||||\n" +
 				"menu||-||||\n" +
 				"menu||Short|S|ARMSHORT|ID_Short\n" +
+				"menu|Last|Last|L|ARMLAST|ID_Last|\n" +
 				"tool||ID_Bar|Bar|Tip|Bar\n" +
 				"tool|T ArmCAD 6 Demo|ID_Bar|B1|Tip|R1\n" +
 				"tool|T ArmCAD 6 Demo||-||\n" +
@@ -85,8 +86,8 @@ namespace ArmCUI.Tests
 				"tool|T ArmCAD 6 Demo|ID_Bar|B5|Tip\n", "ARMCUIDEMO\n");
 
 			XElement group = XElement.Load(cuixFile);
-			Assert.Equal(new[] { "Alias", "PopMenuItem", "PopMenuRef", "Separator" }, group.Element("PopMenu").Elements().Select(e => e.Name.LocalName));
-			Assert.Equal("Separator", group.Elements("PopMenu").Last().Elements().Single().Name);
+			Assert.Equal(new[] { "Alias", "PopMenuItem", "PopMenuRef", "Separator", "PopMenuRef" }, group.Element("PopMenu").Elements().Select(e => e.Name.LocalName));
+			Assert.Equal("Separator", group.Elements("PopMenu").ElementAt(1).Elements().Single().Name);
 			Assert.Equal(new[] { "B1", null, "B2", "B3", "B4" }, group.Elements("Toolbar").Single().Elements().Select(e => (string)e.Attribute("Name")));
 			Assert.Equal(new[] { "RibbonRowPanel:3", "RibbonSeparator:0", "RibbonRowPanel:1" },
 				group.Descendants("RibbonRow").First().Elements().Select(e => e.Name + ":" + e.Elements().Count()));

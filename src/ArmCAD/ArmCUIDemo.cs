@@ -406,6 +406,12 @@ namespace ArmCUI
 				}
 			}
 
+			//finish last submenu
+			if (pmPodMeni != null)
+			{
+				PopMenuRef pmr = new PopMenuRef(pmPodMeni, pm, customSecAcad.MenuGroup.PopMenus.IndexOf(pm));
+			}
+
 			//finish last ribbon panel
 			if (ribRowPanel != null)
 			{
