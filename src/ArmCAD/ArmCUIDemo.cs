@@ -319,10 +319,10 @@ namespace ArmCUI
 					if (nElems == 6)
 					{
 						string strNazivToolbar1 = strArr[1];
-						string strNaziv = strArr[2];
-						string strCmd = strArr[3];
+						string strTag = strArr[2];
+						string strNaziv = strArr[3];
 						string strTooltip = strArr[4];
-						string strImage = strArr[5];
+						string strRibbonText = strArr[5];
 
 						if (strNazivToolbar1 == "")
 						{
@@ -367,14 +367,14 @@ namespace ArmCUI
 						}
 
 						strNazivToolbar = strNazivToolbar1;
-						if (strCmd.Length < 2)
+						if (strNaziv.Length < 2)
 						{ // separatori
 							ToolbarButton tbsep = new ToolbarButton(tb, -1);
 							bbSeparatorAdded = true;
 						}
 						else
 						{
-							AddToolbarItem(strCmd, strNaziv, strTooltip, tb);
+							AddToolbarItem(strNaziv, strTag, strTooltip, tb);
 
 							if (ntbBtnCount == 0)
 							{
@@ -394,7 +394,7 @@ namespace ArmCUI
 
 							RibbonButtonStyle rbs = new RibbonButtonStyle();
 							rbs = RibbonButtonStyle.SmallWithText;
-							AddRibbonButtonToPanel(ribRowPanel, rbs, strImage, strNaziv);
+							AddRibbonButtonToPanel(ribRowPanel, rbs, strRibbonText, strTag);
 
 							ntbBtnCount++;
 							if (ntbBtnCount == 3)
