@@ -141,8 +141,8 @@ namespace ArmCUI
 		}
 		static void InitMembers()
 		{
-			string strEXEDir = System.Reflection.Assembly.GetExecutingAssembly().Location;
-			myCuiDir = Path.GetDirectoryName(strEXEDir);
+			string strAssemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
+			myCuiDir = Path.GetDirectoryName(strAssemblyPath);
 
 			dirArmCAD = myCuiDir.Substring(myCuiDir.LastIndexOf(@"\") + 1);
 			keyArmCAD = @"HKEY_CURRENT_USER\SOFTWARE\Cylarex\" + dirArmCAD;
@@ -255,7 +255,7 @@ namespace ArmCUI
 			RibbonRowPanel ribRowPanel = null;
 			int x = 40, y = 200;
 			int ntbBtnCount = 0;
-			bool bbSeparatorAdded = false;
+			bool bSeparatorAdded = false;
 			for (i = 0; i < nLines; i++)
 			{
 				if (line[i].StartsWith("menu"))
@@ -292,11 +292,11 @@ namespace ArmCUI
 						{
 							if (strNazivPM == "")
 							{
-								PopMenuItem pmupPodMeni = new PopMenuItem(pm, -1);
+								PopMenuItem pmisep = new PopMenuItem(pm, -1);
 							}
 							else
 							{
-								PopMenuItem pmupPodMeni = new PopMenuItem(pmPodMeni, -1);
+								PopMenuItem pmisep = new PopMenuItem(pmPodMeni, -1);
 							}
 						}
 						else
@@ -343,11 +343,11 @@ namespace ArmCUI
 								{
 									ribRow.Items.Add(ribRowPanel);
 									ribRowPanel = null;
-									if (bbSeparatorAdded)
+									if (bSeparatorAdded)
 									{
 										AddRibbonSeparator(ribRow, rps);
 									}
-									bbSeparatorAdded = false;
+									bSeparatorAdded = false;
 								}
 								// zatvaranje ribpanela
 								panelSourceCollection.Add(rps);
@@ -370,7 +370,7 @@ namespace ArmCUI
 						if (strNaziv.Length < 2)
 						{ // separatori
 							ToolbarButton tbsep = new ToolbarButton(tb, -1);
-							bbSeparatorAdded = true;
+							bSeparatorAdded = true;
 						}
 						else
 						{
@@ -381,11 +381,11 @@ namespace ArmCUI
 								if (ribRowPanel != null)
 								{
 									ribRow.Items.Add(ribRowPanel);
-									if (bbSeparatorAdded)
+									if (bSeparatorAdded)
 									{
 										AddRibbonSeparator(ribRow, rps);
 									}
-									bbSeparatorAdded = false;
+									bSeparatorAdded = false;
 								}
 
 								// prvi u svakoj grupi - kreiranje novog row panela
