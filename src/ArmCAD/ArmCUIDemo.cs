@@ -226,12 +226,9 @@ namespace ArmCUI
 			PopMenu pm = new PopMenu(strArmCADMenuName, strarrPops, strButtonId, customSection.MenuGroup);
 
 			RibbonRoot ribbonRoot = customSection.MenuGroup.RibbonRoot;
-			RibbonTabSourceCollection tabSourceCollection = null;
-
 			RibbonPanelSourceCollection panelSourceCollection = ribbonRoot.RibbonPanelSources;
-			RibbonTabSource tabArmCAD = null;
 
-			tabArmCAD = new RibbonTabSource(ribbonRoot);
+			RibbonTabSource tabArmCAD = new RibbonTabSource(ribbonRoot);
 			tabArmCAD.Name = "ArmCAD";
 			tabArmCAD.Text = "ArmCAD";
 			if (bDemo)
@@ -240,7 +237,7 @@ namespace ArmCUI
 				tabArmCAD.Text += "Demo";
 			}
 
-			tabSourceCollection = ribbonRoot.RibbonTabSources;
+			RibbonTabSourceCollection tabSourceCollection = ribbonRoot.RibbonTabSources;
 			tabSourceCollection.Add(tabArmCAD);
 
 			int i = 0;
@@ -353,8 +350,7 @@ namespace ArmCUI
 								panelSourceCollection.Add(rps);
 
 								// dodavanje panela na ribtab
-								RibbonPanelSourceReference rribPanelReferenceOnTab = null;
-								rribPanelReferenceOnTab = new RibbonPanelSourceReference(tabArmCAD);
+								RibbonPanelSourceReference rribPanelReferenceOnTab = new RibbonPanelSourceReference(tabArmCAD);
 								rribPanelReferenceOnTab.PanelId = rps.ElementID;
 								rribPanelReferenceOnTab.ElementID = "ID_Panel_" + strNazivToolbar;
 								tabArmCAD.Items.Add(rribPanelReferenceOnTab);
@@ -392,8 +388,7 @@ namespace ArmCUI
 								ribRowPanel = new RibbonRowPanel(ribRow);
 							}
 
-							RibbonButtonStyle rbs = new RibbonButtonStyle();
-							rbs = RibbonButtonStyle.SmallWithText;
+							RibbonButtonStyle rbs = RibbonButtonStyle.SmallWithText;
 							AddRibbonButtonToPanel(ribRowPanel, rbs, strRibbonText, strTag);
 
 							ntbBtnCount++;
@@ -419,8 +414,7 @@ namespace ArmCUI
 			}
 			panelSourceCollection.Add(rps);
 			// dodavanje panela na ribtab
-			RibbonPanelSourceReference ribPanelReferenceOnTab = null;
-			ribPanelReferenceOnTab = new RibbonPanelSourceReference(tabArmCAD);
+			RibbonPanelSourceReference ribPanelReferenceOnTab = new RibbonPanelSourceReference(tabArmCAD);
 			ribPanelReferenceOnTab.PanelId = rps.ElementID;
 			ribPanelReferenceOnTab.ElementID = "ID_Panel_" + strNazivToolbar;
 			tabArmCAD.Items.Add(ribPanelReferenceOnTab);
